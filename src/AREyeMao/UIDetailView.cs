@@ -107,7 +107,7 @@ namespace AREyeMao
 		}
 
 		/// <summary>
-		/// The callback runs at once and is also kept, so OnDestroy runs it a second time.
+		/// The callback runs at once and is not kept, so OnDestroy does not run it again.
 		/// Dismissing before Show leaves TP null.
 		/// </summary>
 		public UIDetailView Dismiss (Action callback)
@@ -117,6 +117,7 @@ namespace AREyeMao
 			{
 				DismissCallback ();
 			}
+			DismissCallback = null;
 			
 			TP.duration = 0.8f;
 			TP.PlayReverse();

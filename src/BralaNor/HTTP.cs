@@ -214,9 +214,8 @@ namespace BralaNor
         //加入基本服务器数据参数
         private void AddBaseHTTPParams()
         {
-            // Dictionary.Add throws ArgumentException on a duplicate key. Callers must not set
-            // these keys themselves, and since platform and device_size are always added, sending
-            // twice with the same dictionary throws on the second send.
+            // The indexer replaces a key that is already there, so a reused object sends again
+            // with the current values.
             if (mHttpParams == null)
             {
                 mHttpParams = new Dictionary<string, string>();
@@ -224,44 +223,44 @@ namespace BralaNor
 
             if (Localization.language != null)
             {
-                mHttpParams.Add("lang", Localization.language);
+                mHttpParams["lang"] = Localization.language;
             }
 
             if (AREyeMao.PublicCache._DeviceUUID != null)
             {
-                mHttpParams.Add("uuid", AREyeMao.PublicCache._DeviceUUID);
+                mHttpParams["uuid"] = AREyeMao.PublicCache._DeviceUUID;
             }
 
             if (AREyeMao.PublicCache._AppVerName != null)
             {
-                mHttpParams.Add("app_version", AREyeMao.PublicCache._AppVerName);
+                mHttpParams["app_version"] = AREyeMao.PublicCache._AppVerName;
             }
 
             if (AREyeMao.PublicCache._AppVerBuild != null)
             {
-                mHttpParams.Add("app_build", AREyeMao.PublicCache._AppVerBuild);
+                mHttpParams["app_build"] = AREyeMao.PublicCache._AppVerBuild;
             }
 
             if (AREyeMao.PublicCache._AppVerBundle != null)
             {
-                mHttpParams.Add("app_bundle", AREyeMao.PublicCache._AppVerBundle);
+                mHttpParams["app_bundle"] = AREyeMao.PublicCache._AppVerBundle;
             }
 
             if (Application.platform == RuntimePlatform.Android)
             {
-                mHttpParams.Add("platform", "android");
+                mHttpParams["platform"] = "android";
             }
             else if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                mHttpParams.Add("platform", "ios");
+                mHttpParams["platform"] = "ios";
             }
             else
             {
-                mHttpParams.Add("platform", "ios");
+                mHttpParams["platform"] = "ios";
             }
 
             // Example: a 1080 by 1920 screen gives 1080x1920.
-            mHttpParams.Add("device_size", Screen.width + "x" + Screen.height);
+            mHttpParams["device_size"] = Screen.width + "x" + Screen.height;
         }
 
         //以POST形式请求地址

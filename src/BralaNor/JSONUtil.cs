@@ -65,9 +65,8 @@ namespace BralaNor
 
                 if (typeof(T) == typeof(string))
                 {
-                    // A JSON string keeps its quotes here: data "abc" becomes the text "abc" with
-                    // the quote marks included.
-                    bean.data = dataStr;
+                    // A JSON string gives its text without quotes; other data gives its JSON text.
+                    bean.data = bean.data as string ?? dataStr;
                 }
 
                 else if (typeof(T) == typeof(int))
