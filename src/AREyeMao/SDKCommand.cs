@@ -9,6 +9,8 @@ namespace AREyeMao
 	/// </summary>
 	public class SDKCommand : MonoBehaviour
 	{
+		private static int PhotoCount = 0;
+
 		//打开淘宝商品详情
 		public void OpenTaobaoDetailPage (string tbid)
 		{
@@ -20,7 +22,7 @@ namespace AREyeMao
 		{
 			bool success = false;
 			try {
-				string photo = FileUtil.FilePersistentPath ("Photos", "IMG_" + DateUtil.TimeStamp13 () + System.IO.Path.GetExtension (path));
+				string photo = FileUtil.FilePersistentPath ("Photos", "IMG_" + DateUtil.TimeStamp13 () + "_" + (++PhotoCount) + System.IO.Path.GetExtension (path));
 				System.IO.File.Copy (path, photo);
 				success = true;
 			} catch (Exception e) {
