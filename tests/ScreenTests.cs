@@ -150,6 +150,9 @@ namespace Tests
                 Engine.Run(1f);
             }
             Assert.Equal(2, Directory.GetFiles(Application.persistentDataPath + "/Photos").Length);
+            bool? saved = null;
+            GameObject.Find("GameScripts").GetComponent<SDKCommand>().SaveCaptureToPhoto(ok => saved = ok, capture + ".missing");
+            Assert.False(saved);
 
             view.OnClickBuyButton();
             Assert.Equal("https://item.taobao.com/item.htm?id=7", Application.openedURLs.Last());

@@ -13,7 +13,7 @@ namespace AREyeMao
 		{
 			CameraDevice.Instance.Init (CameraDevice.CameraDirection.CAMERA_BACK);
 			CameraDevice.Instance.Start ();
-			LogUtil.Log ("QCAR camera started");
+			LogUtil.Log ("QCAR camera started, publish QCAR_INIT_FINISHED");
 			Messenger.Publish (typeof(string), "QCAR_INIT_FINISHED");
 		}
 
