@@ -16,14 +16,6 @@ public static class Localization
             Load();
             return mLanguage;
         }
-        set
-        {
-            Load();
-            if (System.Array.IndexOf(mLanguages, value) >= 0)
-            {
-                mLanguage = value;
-            }
-        }
     }
 
     public static string Get(string key)

@@ -70,11 +70,6 @@ namespace Vuforia
             return mState == MediaState.PLAYING ? Math.Min(mStartPosition + Time.time - mStartTime, mLength) : mStartPosition;
         }
 
-        public float GetLength()
-        {
-            return mLength;
-        }
-
         public bool Unload()
         {
             mState = MediaState.NOT_READY;
