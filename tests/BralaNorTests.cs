@@ -18,6 +18,7 @@ namespace Tests
             public string Content;
             public string Error;
             public bool Done;
+            public int Calls;
         }
 
         private static HTTP Http(Reply reply)
@@ -28,6 +29,7 @@ namespace Tests
                 reply.Content = content;
                 reply.Error = error;
                 reply.Done = true;
+                reply.Calls++;
             });
         }
 
@@ -140,6 +142,15 @@ namespace Tests
             TestHost.RunUntil(() => reply.Done);
             Assert.Equal(HTTPCode.UNKNOW_ERROR, reply.Code);
             Assert.Contains("404", reply.Error);
+
+            // A fragment that cannot be written ends the download with one error, and no success after it.
+            reply = new Reply();
+            Http(reply).SetUrl(server.Url + "/file").SetSavePath(Application.persistentDataPath + "/none/file.bin").DownloadFile();
+            TestHost.RunUntil(() => reply.Done);
+            System.Threading.Thread.Sleep(500);
+            Engine.Frame();
+            Assert.Equal(1, reply.Calls);
+            Assert.Equal(HTTPCode.UNKNOW_ERROR, reply.Code);
         }
 
         [Fact]
@@ -155,6 +166,16 @@ namespace Tests
             Assert.True(bean.isSuccess);
             Assert.Equal("9", ((Product)bean.data).tbid);
             Assert.Equal(12, JSONUtil.ToHTTPResponseBean<int>("{\"result\":0,\"data\":12}").data);
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(1.5, JSONUtil.ToHTTPResponseBean<double>("{\"result\":0,\"data\":1.5}").data);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
             Assert.Equal("abc", JSONUtil.ToHTTPResponseBean<string>("{\"result\":0,\"data\":\"abc\"}").data);
             Assert.Contains("\"tbid\"", (string)JSONUtil.ToHTTPResponseBean<string>("{\"result\":0,\"data\":{\"tbid\":\"9\"}}").data);
 

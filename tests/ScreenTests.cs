@@ -51,7 +51,9 @@ namespace Tests
             Assert.Equal(4, Picture(cached, 1).mainTexture.height);
             Assert.Single(server.Requests);
             cached.OnClickBackButton();
-            Engine.Run(1.15f);
+            Engine.Run(0.3f);
+            cached.OnClickBackButton();
+            Engine.Run(0.85f);
             Assert.False(cached == null);
             Engine.Run(0.1f);
             Assert.True(cached == null);

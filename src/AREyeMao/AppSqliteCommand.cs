@@ -35,10 +35,11 @@ namespace AREyeMao
 			//若本地不存在数据库文件，初始化创建数据库文件
 			if (!System.IO.File.Exists(DB_ABS_FILEPATH)) 
 			{
-				// The connection only serves to create the empty file; both references are dropped
-				// right after.
+				// The connection only serves to create the empty file; it is closed and both
+				// references are dropped right after.
 				mFactory = new ConnectionFactory ();
 				mSQLite = mFactory.Create(DB_ABS_FILEPATH);
+				mSQLite.Close();
 				mSQLite = null;
 				mFactory = null;
 				LogUtil.Log("NO: Create Database File!");

@@ -263,6 +263,7 @@ namespace AREyeMao
 
 			byte[] bytes = mTexture.EncodeToPNG();
 			System.IO.File.WriteAllBytes(mFileName, bytes);
+			Destroy(mTexture);
 			mTexture = null;
 			bytes = null;
 			

@@ -188,6 +188,8 @@ namespace AREyeMao
         void OnDestroy()
         {
             this.VideoRenderer.material.mainTexture = null;
+            // The renderer's own copy of the material is not freed with the object.
+            Destroy(this.VideoRenderer.material);
 
             MP4VideoPlayer.mVideoTexture = null;
             MP4VideoPlayer = null;

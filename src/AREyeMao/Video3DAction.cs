@@ -179,6 +179,8 @@ namespace AREyeMao
             // Clearing the material's texture drops its reference to the video texture before the
             // player reference is released.
             this.VideoRenderer.material.mainTexture = null;
+            // The renderer's own copy of the material is not freed with the object.
+            Destroy(this.VideoRenderer.material);
 
             MP4VideoPlayer.mVideoTexture = null;
             MP4VideoPlayer = null;

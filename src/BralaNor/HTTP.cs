@@ -310,9 +310,14 @@ namespace BralaNor
             {
                 AddBaseHTTPParams();
 
-                // Same setup as POST; parameters also go through AddField and are not appended to
-                // mUrl.
-                HTTPRequest request = new HTTPRequest(new Uri(mUrl), HTTPMethods.Get, OnRequestHTTPFinished);
+                // Same setup as POST, but a GET carries no form, so the parameters go into the query
+                // string of mUrl.
+                string url = mUrl;
+                foreach (KeyValuePair<string, string> entry in mHttpParams)
+                {
+                    url += (url.Contains("?") ? "&" : "?") + Uri.EscapeDataString(entry.Key) + "=" + Uri.EscapeDataString(entry.Value);
+                }
+                HTTPRequest request = new HTTPRequest(new Uri(url), HTTPMethods.Get, OnRequestHTTPFinished);
                 request.ConnectTimeout = TimeSpan.FromSeconds(mConnectTimeout);
 
                 if (mTimeout == -1)
@@ -325,14 +330,6 @@ namespace BralaNor
                 }
 
                 request.DisableCache = true;
-
-                if (mHttpParams != null)
-                {
-                    foreach (KeyValuePair<string, string> entry in mHttpParams)
-                    {
-                        request.AddField(entry.Key, entry.Value);
-                    }
-                }
                 request.Send();
             }
 
@@ -474,8 +471,10 @@ namespace BralaNor
             }
             catch
             {
-                // Any exception while writing reports UNKNOW_ERROR and returns, so the state
-                // switch below cannot fire a second callback.
+                // Any exception while writing aborts the download, so no later fragment is
+                // appended and no later state fires the callback, then reports UNKNOW_ERROR once.
+                request.Callback = null;
+                request.Abort();
                 mHttpCode = HTTPCode.UNKNOW_ERROR;
                 mHttpContent = null;
                 mHttpError = Localization.Get("NETWORK_DOWNLOAD_ERROR");

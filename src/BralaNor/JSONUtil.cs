@@ -73,7 +73,7 @@ namespace BralaNor
                 {
                     // These Parse calls are not caught. Non-numeric text, or a value out of range
                     // such as 70000 for ushort, throws FormatException or OverflowException to the
-                    // caller. float, double and decimal parse with the current culture.
+                    // caller. float, double and decimal parse as JSON writes them, whatever the culture.
                     bean.data = (int)int.Parse(dataStr);
                 }
                 else if (typeof(T) == typeof(long))
@@ -82,15 +82,15 @@ namespace BralaNor
                 }
                 else if (typeof(T) == typeof(float))
                 {
-                    bean.data = (float)float.Parse(dataStr);
+                    bean.data = (float)float.Parse(dataStr, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (typeof(T) == typeof(double))
                 {
-                    bean.data = (double)double.Parse(dataStr);
+                    bean.data = (double)double.Parse(dataStr, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (typeof(T) == typeof(decimal))
                 {
-                    bean.data = (decimal)decimal.Parse(dataStr);
+                    bean.data = (decimal)decimal.Parse(dataStr, System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 else if (typeof(T) == typeof(short))

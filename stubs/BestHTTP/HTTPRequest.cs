@@ -1,5 +1,5 @@
-// Stand-in for BestHTTP, over System.Net.Http: GET and POST with form fields (in the query for a
-// GET, as the body for a POST), connect and whole-request timeouts, and streaming in fragments.
+// Stand-in for BestHTTP, over System.Net.Http: GET and POST with form fields (sent as the body,
+// whatever the method), connect and whole-request timeouts, streaming in fragments, and abort.
 // Callbacks come on the main thread, in the frames, as the plug-in delivers them.
 using System;
 using System.Collections.Generic;
@@ -36,7 +36,7 @@ namespace BestHTTP
     {
         private readonly Uri mUri;
         private readonly HTTPMethods mMethod;
-        private readonly OnRequestFinishedDelegate mCallback;
+        private readonly CancellationTokenSource mAbort = new CancellationTokenSource();
         private readonly List<KeyValuePair<string, string>> mFields = new List<KeyValuePair<string, string>>();
 
         public TimeSpan ConnectTimeout = TimeSpan.FromSeconds(20);
@@ -55,8 +55,10 @@ namespace BestHTTP
         {
             mUri = uri;
             mMethod = method;
-            mCallback = callback;
+            Callback = callback;
         }
+
+        public OnRequestFinishedDelegate Callback { get; set; }
 
         public HTTPRequestStates State { get; private set; }
         public Exception Exception { get; private set; }
@@ -73,28 +75,29 @@ namespace BestHTTP
             return this;
         }
 
+        /// <summary>
+        /// Stops the transfer; the callback, if still set, then gets the Aborted state.
+        /// </summary>
+        public void Abort()
+        {
+            mAbort.Cancel();
+        }
+
         private async Task Run()
         {
             HTTPResponse response = null;
             HTTPRequestStates state = HTTPRequestStates.Finished;
-            using (CancellationTokenSource timeout = new CancellationTokenSource(Timeout))
+            using (CancellationTokenSource timeout = CancellationTokenSource.CreateLinkedTokenSource(mAbort.Token))
             using (HttpClient client = new HttpClient(new SocketsHttpHandler { ConnectTimeout = ConnectTimeout }))
             {
                 client.Timeout = System.Threading.Timeout.InfiniteTimeSpan;
+                timeout.CancelAfter(Timeout);
                 try
                 {
-                    FormUrlEncodedContent form = new FormUrlEncodedContent(mFields);
-                    HttpRequestMessage message;
-                    if (mMethod == HTTPMethods.Get)
+                    HttpRequestMessage message = new HttpRequestMessage(mMethod == HTTPMethods.Get ? HttpMethod.Get : HttpMethod.Post, mUri);
+                    if (mMethod == HTTPMethods.Post || mFields.Count > 0)
                     {
-                        string query = mFields.Count > 0 ? await form.ReadAsStringAsync() : "";
-                        UriBuilder uri = new UriBuilder(mUri);
-                        uri.Query = (uri.Query.TrimStart('?') + (uri.Query.Length > 1 && query.Length > 0 ? "&" : "") + query);
-                        message = new HttpRequestMessage(HttpMethod.Get, uri.Uri);
-                    }
-                    else
-                    {
-                        message = new HttpRequestMessage(HttpMethod.Post, mUri) { Content = form };
+                        message.Content = new FormUrlEncodedContent(mFields);
                     }
                     if (DisableCache)
                     {
@@ -115,7 +118,8 @@ namespace BestHTTP
                 catch (Exception e)
                 {
                     response = null;
-                    state = timeout.IsCancellationRequested ? HTTPRequestStates.TimedOut
+                    state = mAbort.IsCancellationRequested ? HTTPRequestStates.Aborted
+                        : timeout.IsCancellationRequested ? HTTPRequestStates.TimedOut
                         : IsConnectTimeout(e) ? HTTPRequestStates.ConnectionTimedOut : HTTPRequestStates.Error;
                     Exception = e;
                 }
@@ -171,7 +175,10 @@ namespace BestHTTP
                 {
                     response.IsStreamingFinished = last;
                 }
-                mCallback(this, response);
+                if (Callback != null)
+                {
+                    Callback(this, response);
+                }
             });
         }
 

@@ -4,6 +4,7 @@ namespace SqliteForUnity3D
 {
     public interface ISQLiteConnection
     {
+        void Close();
     }
 
     public class ConnectionFactory

@@ -109,6 +109,17 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// Frees an asset, such as a texture or a material; it then compares equal to null.
+        /// </summary>
+        public static void Destroy(Object obj)
+        {
+            if ((object)obj != null)
+            {
+                obj.mDestroyed = true;
+            }
+        }
+
+        /// <summary>
         /// Runs OnDestroy of the object, its components and children at once; destroying twice is
         /// harmless.
         /// </summary>
