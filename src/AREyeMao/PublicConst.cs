@@ -25,7 +25,7 @@ namespace AREyeMao
 		/// <summary>
 		/// Base address for HTTP calls; it ends with a slash.
 		/// </summary>
-		public const string HTTP_DEFAULT_API_RUL = "http://api.service.example:8100/service/Api/";
+		public const string HTTP_DEFAULT_API_URL = "http://api.service.example:8100/service/Api/";
 	}
 
 	/// <summary>

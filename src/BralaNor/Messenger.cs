@@ -8,7 +8,7 @@ namespace BralaNor
     /// Every method returns silently for a null message; extension methods can be called on a null
     /// reference, so no NullReferenceException comes from the call itself.
     /// </summary>
-    public static class IMessagerObjectExt
+    public static class IMessengerObjectExt
     {
         /// <summary>
         /// 发布
