@@ -235,8 +235,8 @@ namespace AREyeMao
 		{
 			// Clearing the product sends the Loading scene back to Main with no product selected.
 			PublicCache._CurrentProduct = null;
-			PublicCache._CurrentSceneName = "Main";
-			Application.LoadLevel ("Loading");
+			PublicCache._CurrentSceneName = SceneConst.MAIN_SCENE_NAME;
+			Application.LoadLevel (SceneConst.LOADING_SCENE_NAME);
 		}
 		
 		/// unity截屏功能 截屏过后，有时候会消失摄像头取景界面

@@ -185,8 +185,8 @@ namespace AREyeMao
 			// The camera scene reads this product back through PublicCache once the Loading scene
 			// has run.
 			PublicCache._CurrentProduct = _Product;
-			PublicCache._CurrentSceneName = "Camera";
-			Application.LoadLevel ("Loading");
+			PublicCache._CurrentSceneName = SceneConst.CAMERA_SCENE_NAME;
+			Application.LoadLevel (SceneConst.LOADING_SCENE_NAME);
 		}
 		
 		public UIDetailView SetCancelable (bool cancelable)
