@@ -27,7 +27,7 @@ namespace AREyeMao
 			// Resources.Load resolves under a Resources folder, so the prefab must sit at
 			// Prefab/ModelPrefab/<prefabName> there; its root must carry a ModelAction and an
 			// Animation component.
-			GameObject tObj = (GameObject) Resources.Load ("Prefab/ModelPrefab/"+prefabName,typeof(GameObject)) as GameObject;
+			GameObject tObj = Resources.Load ("Prefab/ModelPrefab/"+prefabName,typeof(GameObject)) as GameObject;
 			GameObject modelObj = (GameObject)Instantiate (tObj);
 			modelObj.name = prefabName;
 			ModelAction modelAction = modelObj.GetComponent<ModelAction> ();

@@ -107,15 +107,12 @@ namespace AREyeMao
 		}
 		
 		/// <summary>
-		/// The AR camera is built 1.2 s after Start; the 0.2 s value is always overwritten. Until
-		/// then _QCARCommand is null and the button handlers must not be called.
+		/// The AR camera is built 1.2 s after Start. Until then _QCARCommand is null and the
+		/// button handlers must not be called.
 		/// </summary>
 		private IEnumerator DelayInit()
 		{
-			float time = 0.2f;
-				time = 1.2f;
-			
-			yield return new WaitForSeconds(time);
+			yield return new WaitForSeconds(1.2f);
 			
 			GameObject prefab = Resources.Load("Prefab/EyeMiaoARCamera", typeof(GameObject)) as GameObject;
 			_ARCamera = GameObject.Instantiate(prefab) as GameObject;

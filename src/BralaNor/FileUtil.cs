@@ -63,31 +63,26 @@ namespace BralaNor
         //path
         public static string FileDataPath(string filename)
         {
-            string filepath = string.Format("{0}/{1}", Application.dataPath, filename);
-            return filepath;
+            return string.Format("{0}/{1}", Application.dataPath, filename);
         }
         /// <summary>
         /// For example, dir "img" and filename "a.png" give "{dataPath}/img/a.png".
         /// </summary>
         public static string FileDataPath(string dir, string filename)
         {
-            string filepath = string.Format("{0}/{1}/{2}", Application.dataPath, dir, filename);
-            return filepath;
+            return string.Format("{0}/{1}/{2}", Application.dataPath, dir, filename);
         }
         public static string FileStreamAssetsPath(string filename)
         {
-            string filepath = string.Format("{0}/{1}", Application.streamingAssetsPath, filename);
-            return filepath;
+            return string.Format("{0}/{1}", Application.streamingAssetsPath, filename);
         }
         public static string FileStreamAssetsPath(string dir, string filename)
         {
-            string filepath = string.Format("{0}/{1}/{2}", Application.streamingAssetsPath, dir, filename);
-            return filepath;
+            return string.Format("{0}/{1}/{2}", Application.streamingAssetsPath, dir, filename);
         }
         public static string FilePersistentPath(string filename)
         {
-            string filepath = string.Format("{0}/{1}", Application.persistentDataPath, filename);
-            return filepath;
+            return string.Format("{0}/{1}", Application.persistentDataPath, filename);
         }
         public static string FilePersistentPath(string dir, string filename)
         {
@@ -97,13 +92,11 @@ namespace BralaNor
             {
                 Directory.CreateDirectory(string.Format("{0}/{1}/", Application.persistentDataPath, dir));
             }
-            string filepath = string.Format("{0}/{1}/{2}", Application.persistentDataPath, dir, filename);
-            return filepath;
+            return string.Format("{0}/{1}/{2}", Application.persistentDataPath, dir, filename);
         }
         public static string FileTempCachePath(string filename)
         {
-            string filepath = string.Format("{0}/{1}", Application.temporaryCachePath, filename);
-            return filepath;
+            return string.Format("{0}/{1}", Application.temporaryCachePath, filename);
         }
         public static string FileTempCachePath(string dir, string filename)
         {
@@ -112,8 +105,7 @@ namespace BralaNor
             {
                 Directory.CreateDirectory(string.Format("{0}/{1}/", Application.temporaryCachePath, dir));
             }
-            string filepath = string.Format("{0}/{1}/{2}", Application.temporaryCachePath, dir, filename);
-            return filepath;
+            return string.Format("{0}/{1}/{2}", Application.temporaryCachePath, dir, filename);
         }
     }
 }

@@ -14,8 +14,7 @@ namespace BralaNor
                 // Any failure, null json included, is swallowed and gives default(T): null for
                 // classes, 0 or false for value types, so a failed parse of a value type looks
                 // like a real zero.
-                T t = JsonConvert.DeserializeObject<T>(json);
-                return t;
+                return JsonConvert.DeserializeObject<T>(json);
             }
             catch
             {
@@ -74,44 +73,44 @@ namespace BralaNor
                     // These Parse calls are not caught. Non-numeric text, or a value out of range
                     // such as 70000 for ushort, throws FormatException or OverflowException to the
                     // caller. float, double and decimal parse as JSON writes them, whatever the culture.
-                    bean.data = (int)int.Parse(dataStr);
+                    bean.data = int.Parse(dataStr);
                 }
                 else if (typeof(T) == typeof(long))
                 {
-                    bean.data = (long)long.Parse(dataStr);
+                    bean.data = long.Parse(dataStr);
                 }
                 else if (typeof(T) == typeof(float))
                 {
-                    bean.data = (float)float.Parse(dataStr, System.Globalization.CultureInfo.InvariantCulture);
+                    bean.data = float.Parse(dataStr, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (typeof(T) == typeof(double))
                 {
-                    bean.data = (double)double.Parse(dataStr, System.Globalization.CultureInfo.InvariantCulture);
+                    bean.data = double.Parse(dataStr, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (typeof(T) == typeof(decimal))
                 {
-                    bean.data = (decimal)decimal.Parse(dataStr, System.Globalization.CultureInfo.InvariantCulture);
+                    bean.data = decimal.Parse(dataStr, System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 else if (typeof(T) == typeof(short))
                 {
-                    bean.data = (short)short.Parse(dataStr);
+                    bean.data = short.Parse(dataStr);
                 }
                 else if (typeof(T) == typeof(ushort))
                 {
-                    bean.data = (ushort)ushort.Parse(dataStr);
+                    bean.data = ushort.Parse(dataStr);
                 }
                 else if (typeof(T) == typeof(uint))
                 {
-                    bean.data = (uint)uint.Parse(dataStr);
+                    bean.data = uint.Parse(dataStr);
                 }
                 else if (typeof(T) == typeof(ulong))
                 {
-                    bean.data = (ulong)ulong.Parse(dataStr);
+                    bean.data = ulong.Parse(dataStr);
                 }
                 else if (typeof(T) == typeof(bool))
                 {
-                    bean.data = (bool)bool.Parse(dataStr);
+                    bean.data = bool.Parse(dataStr);
                 }
                 else
                 {
@@ -141,8 +140,7 @@ namespace BralaNor
         //将对象转换为JSONString
         public static string ToJson(object bean)
         {
-            string str = JsonConvert.SerializeObject(bean, Formatting.Indented);
-            return str;
+            return JsonConvert.SerializeObject(bean, Formatting.Indented);
         }
     }
 }

@@ -46,8 +46,7 @@ namespace BralaNor
             if (message == null)
                 return;
 
-            // The cast makes the call bind with static type object rather than IMessengerObject.
-            Messenger.PublishAndCache((object)message);
+            Messenger.PublishAndCache(message);
         }
 
         /// <summary>
@@ -60,8 +59,7 @@ namespace BralaNor
             if (message == null)
                 return;
 
-            // Same binding as above, with ignore passed through unchanged.
-            Messenger.PublishAndCache((object)message, ignore);
+            Messenger.PublishAndCache(message, ignore);
         }
 
         /// <summary>
