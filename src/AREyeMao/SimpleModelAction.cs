@@ -75,7 +75,6 @@ namespace AREyeMao{
 			GameObject.DestroyImmediate (this.gameObject);
 			GameObject.DestroyImmediate (this);
 			LogUtil.Log ("SimpleModelAction TrackLost..................................");
-			return;
 		}
 
 		void OnDestroy(){

@@ -70,8 +70,6 @@ namespace BralaNor
         private OnHTTPFinishedDelegate mFinishedCallBack;
         // 当前请求 跟踪回调
         private OnHTTPTrackProgressDelegate mTrackCallBack;
-        // 当前请求网络对象
-        private HTTPRequest mRequest;
         // 允许访问网络类型
         private AllowNetWorkType mAllowNetworkType;
         // HTTP请求是否完成，非HTTP请求是否成功
@@ -585,7 +583,7 @@ namespace BralaNor
             {
                 // progress is a fraction from 0 to 1: 512 of 2048 bytes gives 0.25. This is float
                 // division, so length 0 yields NaN or Infinity rather than an exception.
-                mTrackCallBack(downloaded, length, (float)downloaded / (float)length);
+                mTrackCallBack(downloaded, length, (float)downloaded / length);
             }
         }
 
@@ -620,7 +618,7 @@ namespace BralaNor
             }
             else
             {
-                LogUtil.Log("HTTPRequest CallBack httpParams ===>[\n" + "" + "\n]<===");
+                LogUtil.Log("HTTPRequest CallBack httpParams ===>[\n" + "\n]<===");
             }
 
             LogUtil.Log("HTTPRequest CallBack httpCode ===>[\n" + mHttpCode + "\n]<===");
